@@ -202,12 +202,13 @@ public class PCFacebookAuthorizer : IFacebookAuthorizer
 		{
 			if (hasFocus && _state == AuthorizationState.waitingForAuthorizationConfirm)
 			{
-				// Focus gained one second or less after the browser opened is ignored.
+				// Focus gained one second or less after the browser opened, or after the last
+				// request for the token, is ignored.
 				if (_stopwatch.Elapsed.TotalSeconds > 1)
 				{
 					_www = new WWW(_urlGet);
 					_state = AuthorizationState.retrievingAccessToken;
-					_stopwatch.Reset();
+					_stopwatch.Restart();
 				}
 			}
 	    }

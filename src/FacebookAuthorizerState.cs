@@ -1,0 +1,8 @@
+public enum FacebookAuthorizerState
+{
+	notAuthorized,
+	pendingAuthorize,
+	authorized,
+	errorAuthorize,
+	errorUnkown
+}
