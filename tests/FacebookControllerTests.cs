@@ -15,12 +15,9 @@ public class FacebookControllerTests
 	public void PostImageSignsInThroughTheBrowserThenPosts()
 	{
 		game.PostImage();
-		string url = game.OpenedUrl();
+		game.SignIn();
 		Assert.Equal(FacebookAuthorizerState.pendingAuthorize, game.controller.authorizeState);
 		Assert.False(game.controller.IsAuthorizationRequired());
- 
-		Game.Browse(url);
-		game.ComeBack();
 		game.Frames(() => game.completions == 1);
  
 		Assert.Null(game.error);
