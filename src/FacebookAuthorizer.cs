@@ -130,7 +130,7 @@ public abstract class FacebookAuthorizer : IFacebookAuthorizer
 	private bool DoGrantedPermissionsContain(string[] perms)
 	{
 		string[] granted = GetGrantedPermissions();
-		foreach (string perm in granted)
+		foreach (string perm in granted ?? new string[0])
 		{
 			Debug.Log("Facebook: granted permission: " + perm);
 		}
@@ -240,10 +240,14 @@ public abstract class FacebookAuthorizer : IFacebookAuthorizer
 	#region Logout
 	
 	/// <summary>
+	/// Stops listening to the plugin first, so a dropped pending sign-in reacts to no later session.
 	/// Only the authorized state is logged out. Pending and error states are left unchanged.
 	/// </summary>
 	public void Reset()
 	{
+		DeregisterLoginEvents();
+		DeregisterReauthorizationEvents();
+		
 		if (state == FacebookAuthorizerState.authorized)
 		{
 			Logout();

@@ -137,8 +137,8 @@ public class FacebookAuthorizerController : SingletonMonoBehaviour<FacebookAutho
 	}
 	
 	/// <summary>
-	/// Only an authorized session is logged out by Reset. The authorizer is dropped either way, and
-	/// the next Authorize builds a new one.
+	/// Only an authorized session is logged out by Reset. The authorizer is dropped either way, no
+	/// longer reporting here, and the next Authorize builds a new one.
 	/// </summary>
 	public void Logout()
 	{
@@ -146,7 +146,10 @@ public class FacebookAuthorizerController : SingletonMonoBehaviour<FacebookAutho
 			return;
 		
 		if (_authorize != null)
+		{
+			DeregisterAuthorizationEvents();
 			_authorize.Reset();
+		}
 		_authorize = null;
 	}
  
@@ -169,7 +172,13 @@ public class FacebookAuthorizerController : SingletonMonoBehaviour<FacebookAutho
 	
 		lock(_lock)
 		{
+			// A pending authorizer is dropped without logging out, and no longer reports here.
 			// Update builds a new authorizer and starts it on the next frame.
+			if (authorizeState == FacebookAuthorizerState.pendingAuthorize)
+			{
+				DeregisterAuthorizationEvents();
+				_authorize.Reset();
+			}
 			_authorize = null;
 			_shouldAuthorize = true;
 		}

@@ -1,7 +1,7 @@
 // Stand-in for the Facebook plug-in's Android binding and the device's Facebook app behind it:
 // one session, opened by login with a new token and the read permissions asked for. It answers
 // through FacebookManager's events in a later frame, as the device does. The player grants what
-// is asked, unless a test sets playerCancels.
+// is asked, unless a test sets playerCancels. A session with no permission gives no list.
 #if UNITY_ANDROID
 using System;
 using System.Linq;
@@ -73,7 +73,7 @@ public static class FacebookAndroid
  
 	public static string[] getSessionPermissions()
 	{
-		return _permissions;
+		return _permissions.Length > 0 ? _permissions : null;
 	}
  
 	private static async void Answer(Action answer)

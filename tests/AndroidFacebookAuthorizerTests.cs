@@ -33,13 +33,19 @@ public class AndroidFacebookAuthorizerTests
 	#region Rules of FacebookAuthorizer
  
 	[Fact]
-	public void GrantedPublishPermissionsInAnyCaseSkipTheReauthorization()
+	public void GrantedPublishPermissionsInAnyCaseSkipTheReauthorizationAndNoneGrantedAsksForThem()
 	{
 		game.controller.readPermissions = new[] { "email", "PUBLISH_ACTIONS" };
 		game.controller.Authorize();
 		game.Frames(() => succeeded == 1);
  
 		Assert.DoesNotContain("publish_actions", FacebookAndroid.getSessionPermissions());
+ 
+		FacebookAndroid.logout();
+		game.controller.readPermissions = new string[0];
+		game.controller.Authorize();
+		game.Frames(() => succeeded == 2);
+		Assert.Equal(new[] { "publish_actions" }, FacebookAndroid.getSessionPermissions());
 	}
  
 	[Fact]
@@ -81,6 +87,27 @@ public class AndroidFacebookAuthorizerTests
 		game.Frames(() => succeeded == 2);
 		game.controller.Logout();
 		Assert.Equal("", FacebookAndroid.getAccessToken());
+	}
+ 
+	#endregion
+ 
+	#region Rules of FacebookAuthorizerController
+ 
+	[Fact]
+	public void DroppedPendingSignInReportsNothing()
+	{
+		game.controller.Authorize();
+		game.Frames(1);
+		game.controller.Logout();
+		game.Frames(4);
+		Assert.Equal(0, succeeded);
+ 
+		game.controller.Authorize();
+		game.Frames(1);
+		game.controller.Authorize();
+		game.Frames(() => succeeded == 1);
+		game.Frames(4);
+		Assert.Equal(1, succeeded);
 	}
  
 	#endregion
