@@ -226,7 +226,7 @@ public abstract class FacebookAuthorizer : IFacebookAuthorizer
 			AuthorizationSucceeded(this, EventArgs.Empty);
 	}
 	
-	private void OnReauthorizationFailed(string obj)
+	private void OnReauthorizationFailed(string error)
 	{
 		DeregisterReauthorizationEvents();
 		Debug.Log("Facebook: OnReauthorizationFailed");

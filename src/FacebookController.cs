@@ -66,7 +66,7 @@ public static class FacebookController
 		new ResultLessFacebookPost(post, onAuthenicationFailed);
 	}
  
-	private static void _intermediateCompletionHandler(string error, object obj)
+	private static void _intermediateCompletionHandler(string error, object answer)
 	{
 		// An error containing "400" gets exactly one retry. The player is logged out and the
 		// stored post is sent again, which may require signing in again first. Any other outcome
@@ -98,7 +98,7 @@ public static class FacebookController
  
 		if (_post_completionHandler != null)
 		{
-			_post_completionHandler(error, obj);
+			_post_completionHandler(error, answer);
 			// Cleared so the handler runs at most once per post call.
 			_post_completionHandler = null;
 		}
