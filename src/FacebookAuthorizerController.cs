@@ -56,8 +56,7 @@ public class FacebookAuthorizerController : SingletonMonoBehaviour<FacebookAutho
 		Type androidFacebookAuthorizerType = Assembly.GetAssembly(GetType()).GetType("AndroidFacebookAuthorizer");
 		if (androidFacebookAuthorizerType != null)
 		{
-			IFacebookAuthorizer auth = (IFacebookAuthorizer) Activator.CreateInstance(androidFacebookAuthorizerType);
-			return auth;
+			return (IFacebookAuthorizer) Activator.CreateInstance(androidFacebookAuthorizerType);
 		}
 		return new PCFacebookAuthorizer(urlWebInterface);
 	}

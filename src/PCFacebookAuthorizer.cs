@@ -167,9 +167,7 @@ public class PCFacebookAuthorizer : IFacebookAuthorizer
 	/// </summary>
 	public bool IsValidSession ()
 	{
-		return !String.IsNullOrEmpty(Facebook.instance.accessToken)
-			? true
-			: false;
+		return !String.IsNullOrEmpty(Facebook.instance.accessToken);
 	}
  
 	#endregion
